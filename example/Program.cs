@@ -28,9 +28,8 @@ Feeds.Save(new Feed { Id = 1, Name = "Products", Provider = provider, UserId = 7
 Feeds.Save(new Feed { Id = 2, Name = "Outlet products", Provider = provider, LanguageIds = { "LANG2" }, CurrencyCodes = { "USD" } });
 Directory.CreateDirectory("Files/Feeds");
 
-Type taskType = typeof(FeedFileExportTaskAddIn).Assembly.GetType(typeof(FeedFileExportTaskAddIn).Namespace + "." + args[0]);
-BaseScheduledTaskAddIn task = (BaseScheduledTaskAddIn)Activator.CreateInstance(taskType);
-var parameters = taskType.GetProperties().Where(p => p.IsDefined(typeof(AddInParameterAttribute)))
+BaseScheduledTaskAddIn task = (BaseScheduledTaskAddIn)AddInManager.CreateAddInInstance(typeof(FeedFileExportTaskAddIn).Namespace + "." + args[0]);
+var parameters = task.GetType().GetProperties().Where(p => p.IsDefined(typeof(AddInParameterAttribute)))
     .ToDictionary(p => p.GetCustomAttribute<AddInParameterAttribute>().Name);
 foreach (string[] pair in args.Skip(1).Select(argument => argument.Split('=', 2)))
 {
