@@ -49,7 +49,7 @@ namespace Dynamicweb.Scheduling.Providers.FeedFileExportTaskAddIn
             // The destination is taken as relative to /Files, so a folder picker value such as
             // "/Feeds" resolves under "/Files/Feeds". FileMode.Create overwrites any earlier
             // export of the same name.
-            using (FileStream stream = new FileStream(Core.SystemInformation.MapPath(Path.Combine(Core.SystemInformation.MapPath("/Files" + fileDestination), filename)), FileMode.Create))
+            using (FileStream stream = new FileStream(Path.Combine(Core.SystemInformation.MapPath("/Files" + fileDestination), filename), FileMode.Create))
             {
                 using (StreamWriter writer = new StreamWriter(stream, Encoding.UTF8, 65536))
                 {

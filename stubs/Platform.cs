@@ -96,13 +96,12 @@ namespace Dynamicweb.Core
     public static class SystemInformation
     {
         /// <summary>
-        /// Maps a path under the application's root, here the current directory; a path already
-        /// under it comes back as it is.
+        /// Maps a path under the application's root, here the current directory.
         /// </summary>
         public static string MapPath(string path)
         {
             string root = Directory.GetCurrentDirectory();
-            return path.StartsWith(root) ? path : Path.Combine(root, path.TrimStart('/'));
+            return Path.Combine(root, path.TrimStart('/'));
         }
     }
 }
