@@ -100,13 +100,11 @@ namespace Dynamicweb.Scheduling.Providers.FeedFileExportTaskAddIn
                 try
                 {
                     FeedContextConfiguration feedContextConfiguration = new FeedContextConfiguration
-
                     {
                         CurrencyId = Currency,
                         LanguageId = Language,
                         ShopId = Shop
-                    }
-                    ;
+                    };
                     return FeedExportHelper.GenerateFile(FeedId, FileDestination, FileName, feedContextConfiguration);
                 }
                 catch (Exception)
