@@ -184,7 +184,6 @@ namespace Dynamicweb.Scheduling.Providers.FeedFileExportTaskAddIn
                 bool success = true;
                 try
                 {
-                    FeedContextConfiguration feedContextConfiguration = null;
                     Feed feed = Feeds.GetFeed(FeedId);
                     // Writes one file per language and currency pair of the feed, so 2 languages
                     // and 3 currencies give 6 files.
@@ -202,7 +201,7 @@ namespace Dynamicweb.Scheduling.Providers.FeedFileExportTaskAddIn
                                 .Replace("{LanguageId}", languageId)
                                 .Replace("{CurrencyCode}", currencyCode) + extension;
                             // No shop is set here, unlike the single task.
-                            feedContextConfiguration = new FeedContextConfiguration { CurrencyId = currencyCode, LanguageId = languageId };
+                            FeedContextConfiguration feedContextConfiguration = new FeedContextConfiguration { CurrencyId = currencyCode, LanguageId = languageId };
                             // One failed pair marks the run failed, but later pairs are still
                             // attempted; an exception stops the remaining pairs.
                             success &= FeedExportHelper.GenerateFile(FeedId, FileDestination, fileNameToSave, feedContextConfiguration);
